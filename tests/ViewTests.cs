@@ -57,6 +57,7 @@ namespace OpenGL2DSample.Tests {
                 // google's grey at the bottom-left corner, modulated by the bound texture as GL does for drawn pixels
                 Near(Color.FromArgb(64, 64, 64), shot.GetPixel(40, 760));
 
+                // painted over, the scene comes back only through the timer's redraws
                 using (Graphics g = form.Controls[0].CreateGraphics()) {
                     g.Clear(Color.Black);
                 }
