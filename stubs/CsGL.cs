@@ -77,7 +77,7 @@ namespace CsGL.OpenGL {
         }
 
         public void Bind() {
-            //X
+            OpenGL.glBindTexture(OpenGL.GL_TEXTURE_2D, texture);
         }
     }
 
