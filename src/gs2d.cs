@@ -110,7 +110,7 @@ namespace OpenGL2DSample {
             bmpData = googleBmp.LockBits(new Rectangle(0, 0, googleBmp.Width, googleBmp.Height),
                                         ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
             googleTexture.Bind();
-            GL.gluBuild2DMipmaps(OpenGL.GL_TEXTURE_2D, 4, googleBmp.Width, googleBmp.Height, OpenGL.GL_RGBA, OpenGL.GL_UNSIGNED_BYTE, bmpData.Scan0);
+            GL.gluBuild2DMipmaps(OpenGL.GL_TEXTURE_2D, 4, googleBmp.Width, googleBmp.Height, OpenGL.GL_BGRA, OpenGL.GL_UNSIGNED_BYTE, bmpData.Scan0);
 
 
             lenaTexture = new OpenGLTexture2D("lena512.bmp");
@@ -238,7 +238,7 @@ namespace OpenGL2DSample {
 
             OpenGL.glEnd();
 
-            GL.glDrawPixels(bmpData.Width, bmpData.Height, OpenGL.GL_RGBA, OpenGL.GL_UNSIGNED_BYTE, bmpData.Scan0);
+            GL.glDrawPixels(bmpData.Width, bmpData.Height, OpenGL.GL_BGRA, OpenGL.GL_UNSIGNED_BYTE, bmpData.Scan0);
 
             OpenGL.glFlush();
         }

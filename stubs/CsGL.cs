@@ -13,9 +13,9 @@ namespace CsGL.OpenGL {
         const string Lib = "libGL.so.1";
 
         public const uint GL_SRC_ALPHA = 0x0302, GL_ONE_MINUS_SRC_ALPHA = 0x0303, GL_BLEND = 0x0BE2,
-            GL_TEXTURE_2D = 0x0DE1, GL_RGBA = 0x1908, GL_UNSIGNED_BYTE = 0x1401, GL_PROJECTION = 0x1701,
+            GL_TEXTURE_2D = 0x0DE1, GL_RGBA = 0x1908, GL_BGRA = 0x80E1, GL_UNSIGNED_BYTE = 0x1401, GL_PROJECTION = 0x1701,
             GL_MODELVIEW = 0x1700, GL_COLOR_BUFFER_BIT = 0x4000, GL_DEPTH_BUFFER_BIT = 0x0100, GL_QUADS = 0x0007;
-        internal const uint GL_BGRA = 0x80E1, GL_TEXTURE_MIN_FILTER = 0x2801, GL_TEXTURE_MAG_FILTER = 0x2800;
+        internal const uint GL_TEXTURE_MIN_FILTER = 0x2801, GL_TEXTURE_MAG_FILTER = 0x2800;
         internal const int GL_LINEAR = 0x2601;
 
         [DllImport(Lib)] public static extern void glBlendFunc(uint sfactor, uint dfactor);

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -38,9 +39,17 @@ namespace OpenGL2DSample.Tests {
 
         [Fact]
         public void StartsAndDrawsTheSceneAgainOnEachTick() {
+            // started in a folder whose google.png is red, so that a swap of red and blue shows
+            Directory.CreateDirectory("red");
+            File.Copy("lena512.bmp", "red/lena512.bmp", true);
+            Bitmap red = new Bitmap(256, 256);
+            Graphics.FromImage(red).Clear(Color.Red);
+            red.Save("red/google.png");
+            Environment.CurrentDirectory = "red";
             using (Form1 form = Show(1200, 768)) {
                 // 1200x768 is wider than 4:3: the scene is drawn 1:1, centred, with a bar 88 pixels wide each side.
                 Bitmap shot = Shot(form);
+                Environment.CurrentDirectory = "..";
                 Func<int, int, Color> at = (x, y) => shot.GetPixel(600 + x, 384 - y);
                 Assert.Equal("Form1", form.Text);
                 Assert.Equal(form.ClientSize, form.Controls[0].Size);
@@ -50,12 +59,12 @@ namespace OpenGL2DSample.Tests {
                 Near(Color.Red, at(-296, 296));
                 Near(Color.Lime, at(296, 296));
                 Near(Color.Blue, at(296, -296));
-                Near(Color.FromArgb(128, 128, 128), at(100, 100));
+                Near(Color.Red, at(100, 100));
                 Color below = at(-175, -255);
                 Func<int, int> over = c => (int)((128 * 100 + c * 155) / 255.0);
                 Near(Color.FromArgb(over(below.R), over(below.G), over(below.B)), at(-175, -245));
-                // google's grey at the bottom-left corner, modulated by the bound texture as GL does for drawn pixels
-                Near(Color.FromArgb(64, 64, 64), shot.GetPixel(40, 760));
+                // google's red at the bottom-left corner, modulated by lena's grey as GL does for drawn pixels
+                Near(Color.FromArgb(128, 0, 0), shot.GetPixel(40, 760));
 
                 // painted over, the scene comes back only through the timer's redraws
                 using (Graphics g = form.Controls[0].CreateGraphics()) {
