@@ -127,14 +127,14 @@ namespace OpenGL2DSample {
             double ratio = (double)renderWidth / (double)renderHeight;
             OpenGL.glOrtho((double)(-renderWidth / 2), (double)(renderWidth / 2), (double)(-renderHeight / 2), (double)(renderHeight / 2), 0.1, 100);
 
-            double eyex = 0.0f;
-            double eyey = 0.0f;
-            double eyez = 0.0f;
-
             double centerx = 0.0f;
             double centery = 0.0f;
-            double centerz = 10.0f;
-            GLU.gluLookAt(centerx, centery, centerz, eyex, eyey, eyez, eyex, eyey + 1.0f, eyez);
+            double centerz = 0.0f;
+
+            double eyex = 0.0f;
+            double eyey = 0.0f;
+            double eyez = 10.0f;
+            GLU.gluLookAt(eyex, eyey, eyez, centerx, centery, centerz, centerx, centery + 1.0f, centerz);
 
             Size viewSize = view.Size;
             double aspectRatio = (double)viewSize.Width / (double)viewSize.Height;
