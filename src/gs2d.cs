@@ -124,8 +124,8 @@ namespace OpenGL2DSample {
             OpenGL.glMatrixMode(OpenGL.GL_PROJECTION);
             OpenGL.glLoadIdentity();
 
-            double ratio = (double)renderWidth / (double)renderHeight;
-            OpenGL.glOrtho((double)(-renderWidth / 2), (double)(renderWidth / 2), (double)(-renderHeight / 2), (double)(renderHeight / 2), 0.1, 100);
+            double ratio = (double)renderWidth / renderHeight;
+            OpenGL.glOrtho(-renderWidth / 2, renderWidth / 2, -renderHeight / 2, renderHeight / 2, 0.1, 100);
 
             double centerx = 0.0f;
             double centery = 0.0f;
@@ -137,7 +137,7 @@ namespace OpenGL2DSample {
             GLU.gluLookAt(eyex, eyey, eyez, centerx, centery, centerz, centerx, centery + 1.0f, centerz);
 
             Size viewSize = view.Size;
-            double aspectRatio = (double)viewSize.Width / (double)viewSize.Height;
+            double aspectRatio = (double)viewSize.Width / viewSize.Height;
             if (ratio > aspectRatio)
             {
                 int viewportHeight = (int)(viewSize.Width / ratio);
